@@ -698,7 +698,7 @@ namespace CsIPS7LnkDemo
             // per-request results.
             if (m_Err >= 0)
             {
-                s = GetAddrName(datatype, (char)Rq.DataArea, (uint)Rq.DBNr);
+                string sAddr = GetAddrName(datatype, (char)Rq.DataArea, (uint)Rq.DBNr);
                 if (datatype == MyDataType.Bit)
                 {
                     // Bit addresses count byte.bit with bits 0 to 7. For example, start 0.6 gives
@@ -707,7 +707,7 @@ namespace CsIPS7LnkDemo
                     int iByteAdr = Rq.Start;
                     for (i = 0; i < cnt; i++, addr1++)
                     {
-                        ListViewItem lvi = listData.Items.Add(s + string.Format("{0}.{1}", iByteAdr, iBitAdr));
+                        ListViewItem lvi = listData.Items.Add(sAddr + string.Format("{0}.{1}", iByteAdr, iBitAdr));
                         if (Rq.Result == 0)
                         {
                             lvi.SubItems.Add(string.Format("{0:D}", (m_ByteBuf[addr1])));
@@ -729,7 +729,7 @@ namespace CsIPS7LnkDemo
                 }
                 else if (datatype == MyDataType.String)
                 {
-                    ListViewItem lvi = listData.Items.Add(s + string.Format("{0}", start));
+                    ListViewItem lvi = listData.Items.Add(sAddr + string.Format("{0}", start));
                     string sHexVal = null;
                     if (Rq.Result == 0)
                     {
@@ -749,7 +749,7 @@ namespace CsIPS7LnkDemo
                 {
                     for (i = 0; i < cnt; i++, addr1++)
                     {
-                        ListViewItem lvi = listData.Items.Add(s + string.Format("{0}",
+                        ListViewItem lvi = listData.Items.Add(sAddr + string.Format("{0}",
                             (start + i)));
                         if (Rq.Result == 0)
                         {
@@ -757,12 +757,12 @@ namespace CsIPS7LnkDemo
                             lvi.SubItems.Add(string.Format("0x{0:X2}", (m_ByteBuf[addr1])));
                             char c = Convert.ToChar((m_ByteBuf[addr1]));
                             s = string.Format("'{0}'", (c == 0 ? ' ' : c));
-                            lvi.SubItems.Add(s);
                         }
                         else
                         {
                             s = GetResultString(Rq.Result);
                         }
+                        lvi.SubItems.Add(s);
                     }
                 }
                 else if (datatype == MyDataType.Word)
@@ -771,7 +771,7 @@ namespace CsIPS7LnkDemo
                     int aInc = 2;
                     for (i = 0; i < cnt; i++, addr1++)
                     {
-                        ListViewItem lvi = listData.Items.Add(s + string.Format("{0}",
+                        ListViewItem lvi = listData.Items.Add(sAddr + string.Format("{0}",
                             (start + i * aInc)));
                         if (Rq.Result == 0)
                         {
@@ -801,7 +801,7 @@ namespace CsIPS7LnkDemo
                         aInc = 4;
                     for (i = 0; i < cnt; i++, addr1++)
                     {
-                        ListViewItem lvi = listData.Items.Add(s + string.Format("{0}",
+                        ListViewItem lvi = listData.Items.Add(sAddr + string.Format("{0}",
                             (start + i * aInc)));
                         if (Rq.Result == 0)
                         {
@@ -823,7 +823,7 @@ namespace CsIPS7LnkDemo
                         aInc = 4;
                     for (i = 0; i < cnt; i++, addr1++)
                     {
-                        ListViewItem lvi = listData.Items.Add(s +
+                        ListViewItem lvi = listData.Items.Add(sAddr +
                             string.Format("{0}", (start + i * aInc)));
                         if (Rq.Result == 0)
                         {
