@@ -250,8 +250,9 @@ static int kind(int area, int t)
 { return t == S7_BIT || t == S7_STRING ? t : area == 'T' ? S7_TIMER : area == 'Z' ? S7_COUNTER : t; }
 static unsigned offset(int area, unsigned start) { return tz(area) ? start * 2 : start; }
 
-static int read_values(int ref, int area, unsigned db, unsigned start, unsigned cnt, int t, int pc,
-                       unsigned char *out)
+/* reads (op 1) or writes (op 2) cnt values of S7 type t, held in the caller's buf as PC type pc */
+static int values(int op, int ref, int area, unsigned db, unsigned start, unsigned cnt, int t, int pc,
+                  unsigned char *buf)
 {
     unsigned i, n;
     unsigned char *b;
@@ -260,24 +261,9 @@ static int read_values(int ref, int area, unsigned db, unsigned start, unsigned 
     t = kind(area, t);
     n = s7size[t];
     b = malloc(cnt * n + 1);
-    e = transfer(ref, 1, area, db, offset(area, start), cnt * n, b);
-    for (i = 0; !e && i < cnt; i++) pc_set(pc, s7_get(t, b + i * n), out + i * pcsize[pc]);
-    free(b);
-    return e;
-}
-
-static int write_values(int ref, int area, unsigned db, unsigned start, unsigned cnt, int t, int pc,
-                        const unsigned char *in)
-{
-    unsigned i, n;
-    unsigned char *b;
-    int e;
-    if (!area_ok(area)) return E_RANGEERR;
-    t = kind(area, t);
-    n = s7size[t];
-    b = malloc(cnt * n + 1);
-    for (i = 0; i < cnt; i++) s7_set(t, pc_get(pc, in + i * pcsize[pc]), b + i * n);
-    e = transfer(ref, 2, area, db, offset(area, start), cnt * n, b);
+    for (i = 0; op == 2 && i < cnt; i++) s7_set(t, pc_get(pc, buf + i * pcsize[pc]), b + i * n);
+    e = transfer(ref, op, area, db, offset(area, start), cnt * n, b);
+    for (i = 0; op == 1 && !e && i < cnt; i++) pc_set(pc, s7_get(t, b + i * n), buf + i * pcsize[pc]);
     free(b);
     return e;
 }
@@ -337,21 +323,21 @@ int IPS7SetKeepAlive(int ref, unsigned interval, unsigned time)
 }
 
 int IPS7RdB(int ref, unsigned area, unsigned db, unsigned start, unsigned cnt, void *buf)
-{ return read_values(ref, area, db, start, cnt, S7_BYTE, PC_BYTE, buf); }
+{ return values(1, ref, area, db, start, cnt, S7_BYTE, PC_BYTE, buf); }
 int IPS7WrB(int ref, unsigned area, unsigned db, unsigned start, unsigned cnt, const void *buf)
-{ return write_values(ref, area, db, start, cnt, S7_BYTE, PC_BYTE, buf); }
+{ return values(2, ref, area, db, start, cnt, S7_BYTE, PC_BYTE, (void *)buf); }
 int IPS7RdPlcW(int ref, unsigned area, unsigned db, unsigned start, unsigned cnt, void *buf)
-{ return read_values(ref, area, db, start, cnt, S7_WORD, PC_WORD16, buf); }
+{ return values(1, ref, area, db, start, cnt, S7_WORD, PC_WORD16, buf); }
 int IPS7WrPlcW(int ref, unsigned area, unsigned db, unsigned start, unsigned cnt, const void *buf)
-{ return write_values(ref, area, db, start, cnt, S7_WORD, PC_WORD16, buf); }
+{ return values(2, ref, area, db, start, cnt, S7_WORD, PC_WORD16, (void *)buf); }
 int IPS7RdDW(int ref, unsigned area, unsigned db, unsigned start, unsigned cnt, void *buf)
-{ return read_values(ref, area, db, start, cnt, S7_DWORD, PC_WORD32, buf); }
+{ return values(1, ref, area, db, start, cnt, S7_DWORD, PC_WORD32, buf); }
 int IPS7WrDW(int ref, unsigned area, unsigned db, unsigned start, unsigned cnt, const void *buf)
-{ return write_values(ref, area, db, start, cnt, S7_DWORD, PC_WORD32, buf); }
+{ return values(2, ref, area, db, start, cnt, S7_DWORD, PC_WORD32, (void *)buf); }
 int IPS7RdReal(int ref, unsigned area, unsigned db, unsigned start, unsigned cnt, void *buf)
-{ return read_values(ref, area, db, start, cnt, S7_REAL, PC_DOUBLE, buf); }
+{ return values(1, ref, area, db, start, cnt, S7_REAL, PC_DOUBLE, buf); }
 int IPS7WrReal(int ref, unsigned area, unsigned db, unsigned start, unsigned cnt, const void *buf)
-{ return write_values(ref, area, db, start, cnt, S7_REAL, PC_DOUBLE, buf); }
+{ return values(2, ref, area, db, start, cnt, S7_REAL, PC_DOUBLE, (void *)buf); }
 
 /* S7 STRING: maximum length, current length, characters */
 int IPS7RdStr(int ref, unsigned area, unsigned db, unsigned start, unsigned cnt, char *buf)
