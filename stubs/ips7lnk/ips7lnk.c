@@ -113,7 +113,7 @@ static int connect_plc(ref_t *r)
         if (errno != EINPROGRESS) return drop(r, E_SOCKERR, errno);
         p.fd = r->sock;
         p.events = POLLOUT;
-        n = poll(&p, 1, r->conn ? (int)r->conn : -1);
+        do n = poll(&p, 1, r->conn ? (int)r->conn : -1); while (n < 0 && errno == EINTR);
         if (n == 0) return drop(r, E_TIMEOUT, ETIMEDOUT);
         getsockopt(r->sock, SOL_SOCKET, SO_ERROR, &err, &len);
         if (n < 0 || err) return drop(r, E_SOCKERR, n < 0 ? errno : err);
@@ -135,6 +135,8 @@ static int io(ref_t *r, int send_it, void *buf, size_t n)
         if (k > 0) {
             b += k;
             n -= k;
+        } else if (k < 0 && errno == EINTR) {
+            continue; /* a signal of the runtime, such as Mono's for its GC */
         } else if (k < 0 && (errno == EAGAIN || errno == EWOULDBLOCK)) {
             return drop(r, E_TIMEOUT, 0);
         } else {
