@@ -813,62 +813,35 @@ namespace IPS7Lnk
 			return ret;
 		}
 		/// <summary>
-		/// Same pre-check and refusal path as RdMulti, but the native side fills each request's own
-		/// m_Buf, pinned for the call, so that the request's GetData calls that follow get the values.
+		/// RdMulti, with each request's Data pointed at its own m_Buf, pinned for the call, so that
+		/// the native side fills m_Buf and the request's GetData calls that follow get the values.
+		/// Each Data is put back afterwards.
 		/// </summary>
 		public unsafe Int32 RdMultiBuffered(IPS7RdMulti[] pRqList, UInt32 Cnt)
 		{
-			Int32 ret;
-			Int32 ret_multi = 0; Int32 buf_len;
 			Int32 i;
-            IPS7_RQ_MULTI[] Rd_Multi;
-			GCHandle[] pins;
-			buf_len = pRqList.GetLength(0);
-			if(buf_len < Cnt) return Result.E_PC_BUFSIZE;
-            Rd_Multi = new IPS7_RQ_MULTI[Cnt];
-			pins = new GCHandle[Cnt];
-			for(i = 0; i < Cnt;i++)
-			{	
-				Rd_Multi[i] = pRqList[i].Rq;
-				Rd_Multi[i].Result = pRqList[i].ErrMemSize;
-				if(Rd_Multi[i].Result != 0) ret_multi = Rd_Multi[i].Result;
-			}
-			if(ret_multi == 0)
-			{
-				try
-				{
-					for(i = 0; i < Cnt;i++)
-					{
-						pins[i] = GCHandle.Alloc(pRqList[i].m_Buf, GCHandleType.Pinned);
-						Rd_Multi[i].Data = (void*)pins[i].AddrOfPinnedObject();
-					}
-					fixed (IPS7_RQ_MULTI* pBUf = Rd_Multi)
-					{
-						ret = IPS7RdMulti(m_Ref, pBUf, Cnt);
-						for(i=0;i < Cnt;i++)
-						{
-							pRqList[i].Rq.Result = Rd_Multi[i].Result;
-						}
-					}
-				}
-				finally
-				{
-					for(i = 0; i < Cnt;i++)
-					{
-						if(pins[i].IsAllocated) pins[i].Free();
-					}
-				}
-			}
-			else
+			if(pRqList.GetLength(0) < Cnt) return Result.E_PC_BUFSIZE;
+			GCHandle[] pins = new GCHandle[Cnt];
+			void*[] data = new void*[Cnt];
+			try
 			{
 				for(i = 0; i < Cnt;i++)
-				{	
-					if(Rd_Multi[i].Result == 0) Rd_Multi[i].Result = Result.E_NOT_YET_PROCESSED;
-					pRqList[i].Rq.Result = Rd_Multi[i].Result;
+				{
+					data[i] = pRqList[i].Rq.Data;
+					pins[i] = GCHandle.Alloc(pRqList[i].m_Buf, GCHandleType.Pinned);
+					pRqList[i].Rq.Data = (void*)pins[i].AddrOfPinnedObject();
 				}
-				ret = ret_multi;
+				return RdMulti(pRqList, Cnt);
 			}
-			return ret;
+			finally
+			{
+				for(i = 0; i < Cnt;i++)
+				{
+					if(!pins[i].IsAllocated) break;
+					pins[i].Free();
+					pRqList[i].Rq.Data = data[i];
+				}
+			}
 		}
 		/// <summary>
 		/// Same pre-check and refusal path as RdMulti, but it asks the native side for the packet
