@@ -366,8 +366,8 @@ namespace IPS7Lnk
 		}
 
 		/// <summary>
-		/// The char[] is pinned and passed as bytes with the byte count Cnt. The length check
-		/// compares Cnt with the number of chars, and a .NET char is 2 bytes.
+		/// Cnt bytes are read into a byte buffer, and each becomes one char (its code 0 to 255).
+		/// Buf changes only on success.
 		/// </summary>
 		public unsafe Int32 Rd(Char DataArea, UInt32 DBNo, UInt32 Start, UInt32 Cnt, char[] Buf)
 		{
@@ -375,10 +375,12 @@ namespace IPS7Lnk
 			Int32 buf_len;
 			buf_len = Buf.GetLength(0);
 			if(buf_len < (int)Cnt) return Result.E_PC_BUFSIZE;
-			fixed(char* pBUf = Buf)
+			Byte[] bBuf = new Byte[Cnt];
+			fixed(Byte* pBUf = bBuf)
 			{
 				ret = IPS7RdB(m_Ref, DataArea,  DBNo,  Start, Cnt, pBUf);
 			}
+			if(ret == 0) for(int i = 0; i < Cnt; i++) Buf[i] = (char)bBuf[i];
 			return ret;
 		}
 		/// <summary>
@@ -510,13 +512,18 @@ namespace IPS7Lnk
 			return ret;
 		}
 		
+		/// <summary>
+		/// Each char is sent as one byte, its low eight bits.
+		/// </summary>
 		public unsafe Int32 Wr(Char DataArea, UInt32 DBNo, UInt32 Start, UInt32 Cnt, Char[] Buf)
 		{
 			Int32 ret;
             Int32 buf_len;
             buf_len = Buf.GetLength(0);
             if (buf_len < (int)Cnt) return Result.E_PC_BUFSIZE;
-            fixed (Char* pBUf = Buf)
+            Byte[] bBuf = new Byte[Cnt];
+            for (int i = 0; i < Cnt; i++) bBuf[i] = (Byte)Buf[i];
+            fixed (Byte* pBUf = bBuf)
             {
                 ret = IPS7WrB(m_Ref, DataArea, DBNo, Start, Cnt, pBUf);
             }

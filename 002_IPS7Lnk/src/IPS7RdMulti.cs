@@ -1,11 +1,13 @@
 using System;
+using System.Runtime.InteropServices;
 
 namespace IPS7Lnk
 {
     /// <summary>
     /// Holds the settings for one item of a batch read: memory area, block number, start address,
     /// count and the kind of value, plus where the result goes. Each setup method fills in Rq and
-    /// then points Rq.Data at the caller's variable or at the first element of the caller's array.
+    /// then points Rq.Data at the caller's variable or at the first element of the caller's array,
+    /// which stays pinned until the next setup or until the request is collected.
     /// GetData later copies from m_Buf into a destination that the caller passes in again.
     /// </summary>
     public class IPS7RdMulti
@@ -46,6 +48,12 @@ namespace IPS7Lnk
         internal byte[] m_Buf = new byte[1];
 
         /// <summary>
+        /// Pins the caller's array that Rq.Data points into, so that the collector cannot move it
+        /// before the read. Freed by the next setup and when the request is collected.
+        /// </summary>
+        internal GCHandle m_Pin;
+
+        /// <summary>
         /// Kind codes written to Rq.DataType. The numbers themselves are what the request carries,
         /// so they must not be renumbered.
         /// </summary>
@@ -71,10 +79,15 @@ namespace IPS7Lnk
             m_BufLen = 0;
         }
 
+        ~IPS7RdMulti()
+        {
+            if (m_Pin.IsAllocated) m_Pin.Free();
+        }
+
         /// <summary>
         /// Each overload stores the address of the caller's variable in Rq.Data. There is one
-        /// overload per element type so that both scalar refs and ref Buf[0] for arrays resolve
-        /// without a cast.
+        /// overload per element type so that scalar refs resolve without a cast. Such a variable is
+        /// not pinned here: a ref into an array must stay fixed by the caller until the read is done.
         /// </summary>
         unsafe private void pP(ref byte Buf) { unsafe { fixed (byte* pP = &Buf) { Rq.Data = pP; } } }
         unsafe private void pP(ref sbyte Buf) { unsafe { fixed (sbyte* pP = &Buf) { Rq.Data = pP; } } }
@@ -85,6 +98,10 @@ namespace IPS7Lnk
         unsafe private void pP(ref int Buf) { unsafe { fixed (int* pP = &Buf) { Rq.Data = pP; } } }
         unsafe private void pP(ref float Buf) { unsafe { fixed (float* pP = &Buf) { Rq.Data = pP; } } }
         unsafe private void pP(ref double Buf) { unsafe { fixed (double* pP = &Buf) { Rq.Data = pP; } } }
+        /// <summary>
+        /// An array is pinned in m_Pin, and Rq.Data points at its first element.
+        /// </summary>
+        unsafe private void pP(Array Buf) { m_Pin = GCHandle.Alloc(Buf, GCHandleType.Pinned); Rq.Data = (void*)m_Pin.AddrOfPinnedObject(); }
 
         /// <summary>
         /// Shared setup for every item. The call order inside it matters: m_BufLen must be computed
@@ -99,6 +116,7 @@ namespace IPS7Lnk
             Rq.Start = Start;
             Rq.StartBit = StartBit;
             Rq.PcDataType = (int)PCDataType;
+            if (m_Pin.IsAllocated) m_Pin.Free();
             // For example, with a PCDtSize entry of 4 and Cnt 10, m_BufLen is 40 bytes. If Cnt is
             // 0, the length is 0, so nothing is allocated and nothing is later copied.
             m_BufLen = PCDtSize[(int)PCDataType] * Cnt;
@@ -209,16 +227,16 @@ namespace IPS7Lnk
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, ref byte Buf)
         { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.BYTE); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         /// <summary>
-        /// Array overloads reference Buf[0], so an empty array throws IndexOutOfRangeException and
-        /// a null array throws NullReferenceException. This happens after Rq has already been
-        /// changed. The -20 check compares the element count with Cnt.
+        /// Array overloads pin the array and point Rq.Data at its first element. A null array throws
+        /// NullReferenceException after Rq has already been changed. The -20 check compares the
+        /// element count with Cnt, so an empty array gives -20 for any Cnt above 0.
         /// </summary>
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, byte[] Buf)
-        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.BYTE); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.BYTE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, ref sbyte Buf)
         { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.BYTE); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, sbyte[] Buf)
-        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.BYTE); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.BYTE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         /// <summary>
         /// A char target is set up with the INT16 size of two bytes, which matches the size of a
         /// char.
@@ -226,31 +244,31 @@ namespace IPS7Lnk
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, ref char Buf)
         { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.INT16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, char[] Buf)
-        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.INT16); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, ref short Buf)
         { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.INT16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, short[] Buf)
-        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.INT16); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, ref ushort Buf)
         { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.WORD16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, ushort[] Buf)
-        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.WORD16); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.WORD16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, ref int Buf)
         { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.INT32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, int[] Buf)
-        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.INT32); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.INT32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, ref uint Buf)
         { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.WORD32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, uint[] Buf)
-        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.WORD32); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.WORD32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, ref float Buf)
         { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.FLOAT); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, float[] Buf)
-        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.FLOAT); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, ref double Buf)
         { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.DOUBLE); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, double[] Buf)
-        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.DOUBLE); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
 
         /// <summary>
         /// Byte and the later groups pass StartBit 0. Only the S7 kind code and the PC element size
@@ -258,44 +276,40 @@ namespace IPS7Lnk
         /// </summary>
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, ref byte Buf)
         { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.BYTE); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
-        /// <summary>
-        /// This overload takes Cnt before Start, while the other Byte overloads take Start before
-        /// Cnt. Callers must match this order.
-        /// </summary>
-        public int Byte(char DataArea, int DBNr, int Cnt, int Start, byte[] Buf)
-        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.BYTE); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        public int Byte(char DataArea, int DBNr, int Start, int Cnt, byte[] Buf)
+        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.BYTE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, ref sbyte Buf)
         { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.BYTE); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, sbyte[] Buf)
-        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.BYTE); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.BYTE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, ref short Buf)
         { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, short[] Buf)
-        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, ref char Buf)
         { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, char[] Buf)
-        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, ref ushort Buf)
         { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.WORD16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, ushort[] Buf)
-        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.WORD16); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.WORD16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, ref int Buf)
         { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, int[] Buf)
-        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, ref uint Buf)
         { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, uint[] Buf)
-        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, ref float Buf)
         { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, float[] Buf)
-        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, ref double Buf)
         { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, double[] Buf)
-        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
 
         /// <summary>
         /// Word overloads reuse the same setup pattern with the WORD kind code. The choice of
@@ -304,31 +318,31 @@ namespace IPS7Lnk
         public int Word(char DataArea, int DBNr, int Start, int Cnt, ref short Buf)
         { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Word(char DataArea, int DBNr, int Start, int Cnt, short[] Buf)
-        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Word(char DataArea, int DBNr, int Start, int Cnt, ref char Buf)
         { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Word(char DataArea, int DBNr, int Start, int Cnt, char[] Buf)
-        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Word(char DataArea, int DBNr, int Start, int Cnt, ref ushort Buf)
         { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.WORD16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Word(char DataArea, int DBNr, int Start, int Cnt, ushort[] Buf)
-        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.WORD16); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.WORD16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Word(char DataArea, int DBNr, int Start, int Cnt, ref int Buf)
         { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Word(char DataArea, int DBNr, int Start, int Cnt, int[] Buf)
-        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Word(char DataArea, int DBNr, int Start, int Cnt, ref uint Buf)
         { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Word(char DataArea, int DBNr, int Start, int Cnt, uint[] Buf)
-        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Word(char DataArea, int DBNr, int Start, int Cnt, ref float Buf)
         { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Word(char DataArea, int DBNr, int Start, int Cnt, float[] Buf)
-        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Word(char DataArea, int DBNr, int Start, int Cnt, ref double Buf)
         { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Word(char DataArea, int DBNr, int Start, int Cnt, double[] Buf)
-        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
 
         /// <summary>
         /// Int16 overloads follow the same pattern with the INT16 kind code.
@@ -336,31 +350,31 @@ namespace IPS7Lnk
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, ref short Buf)
         { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, short[] Buf)
-        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, ref char Buf)
         { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, char[] Buf)
-        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, ref ushort Buf)
         { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.WORD16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, ushort[] Buf)
-        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.WORD16); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.WORD16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, ref int Buf)
         { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, int[] Buf)
-        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, ref uint Buf)
         { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, uint[] Buf)
-        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, ref float Buf)
         { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, float[] Buf)
-        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, ref double Buf)
         { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, double[] Buf)
-        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
 
         /// <summary>
         /// DWord overloads accept only targets of 4 or 8 bytes per element: int, uint, float and
@@ -369,19 +383,19 @@ namespace IPS7Lnk
         public int DWord(char DataArea, int DBNr, int Start, int Cnt, ref int Buf)
         { SDDWord(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int DWord(char DataArea, int DBNr, int Start, int Cnt, int[] Buf)
-        { SDDWord(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDDWord(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int DWord(char DataArea, int DBNr, int Start, int Cnt, ref uint Buf)
         { SDDWord(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int DWord(char DataArea, int DBNr, int Start, int Cnt, uint[] Buf)
-        { SDDWord(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDDWord(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int DWord(char DataArea, int DBNr, int Start, int Cnt, ref float Buf)
         { SDDWord(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int DWord(char DataArea, int DBNr, int Start, int Cnt, float[] Buf)
-        { SDDWord(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDDWord(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int DWord(char DataArea, int DBNr, int Start, int Cnt, ref double Buf)
         { SDDWord(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int DWord(char DataArea, int DBNr, int Start, int Cnt, double[] Buf)
-        { SDDWord(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDDWord(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
 
         /// <summary>
         /// Int32 overloads follow the same pattern with the INT32 kind code.
@@ -389,19 +403,19 @@ namespace IPS7Lnk
         public int Int32(char DataArea, int DBNr, int Start, int Cnt, ref int Buf)
         { SDInt32(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Int32(char DataArea, int DBNr, int Start, int Cnt, int[] Buf)
-        { SDInt32(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDInt32(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Int32(char DataArea, int DBNr, int Start, int Cnt, ref uint Buf)
         { SDInt32(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Int32(char DataArea, int DBNr, int Start, int Cnt, uint[] Buf)
-        { SDInt32(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDInt32(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Int32(char DataArea, int DBNr, int Start, int Cnt, ref float Buf)
         { SDInt32(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Int32(char DataArea, int DBNr, int Start, int Cnt, float[] Buf)
-        { SDInt32(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDInt32(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Int32(char DataArea, int DBNr, int Start, int Cnt, ref double Buf)
         { SDInt32(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Int32(char DataArea, int DBNr, int Start, int Cnt, double[] Buf)
-        { SDInt32(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDInt32(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
 
         /// <summary>
         /// Real overloads accept only float and double targets.
@@ -409,11 +423,11 @@ namespace IPS7Lnk
         public int Real(char DataArea, int DBNr, int Start, int Cnt, ref float Buf)
         { SDReal(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Real(char DataArea, int DBNr, int Start, int Cnt, float[] Buf)
-        { SDReal(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDReal(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Real(char DataArea, int DBNr, int Start, int Cnt, ref double Buf)
         { SDReal(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Real(char DataArea, int DBNr, int Start, int Cnt, double[] Buf)
-        { SDReal(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDReal(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
 
         /// <summary>
         /// Requests Cnt + 1 elements so that m_Buf has room for one byte beyond the text, which
@@ -430,19 +444,19 @@ namespace IPS7Lnk
         public int Timer(char DataArea, int DBNr, int Start, int Cnt, ref int Buf)
         { SDTimer(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Timer(char DataArea, int DBNr, int Start, int Cnt, int[] Buf)
-        { SDTimer(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDTimer(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Timer(char DataArea, int DBNr, int Start, int Cnt, ref uint Buf)
         { SDTimer(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Timer(char DataArea, int DBNr, int Start, int Cnt, uint[] Buf)
-        { SDTimer(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDTimer(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Timer(char DataArea, int DBNr, int Start, int Cnt, ref float Buf)
         { SDTimer(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Timer(char DataArea, int DBNr, int Start, int Cnt, float[] Buf)
-        { SDTimer(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDTimer(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Timer(char DataArea, int DBNr, int Start, int Cnt, ref double Buf)
         { SDTimer(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Timer(char DataArea, int DBNr, int Start, int Cnt, double[] Buf)
-        { SDTimer(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDTimer(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
 
         /// <summary>
         /// Counter overloads follow the same pattern with the Counter kind code.
@@ -450,31 +464,31 @@ namespace IPS7Lnk
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, ref short Buf)
         { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, short[] Buf)
-        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, ref char Buf)
         { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, char[] Buf)
-        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, ref ushort Buf)
         { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.WORD16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, ushort[] Buf)
-        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.WORD16); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.WORD16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, ref int Buf)
         { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, int[] Buf)
-        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, ref uint Buf)
         { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, uint[] Buf)
-        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, ref float Buf)
         { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, float[] Buf)
-        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, ref double Buf)
         { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, double[] Buf)
-        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(ref Buf[0]); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
 
         /// <summary>
         /// These properties read and write the request fields directly. Setting Cnt or PcDataType

@@ -81,6 +81,13 @@ namespace IPS7Lnk.Tests
             Assert.Equal(0, s7.Wr(IPS7.DA.Merker, 0, 100, 600, w));
             Assert.Equal(0, s7.Rd(IPS7.DA.Merker, 0, 100, 600, r));
             Assert.Equal(w, r);
+            // text in a char array: one PLC byte per char, both ways
+            char[] cw = "PLC text".ToCharArray(), cr = new char[8];
+            Assert.Equal(0, s7.Wr(IPS7.DA.Merker, 0, 10, 8, cw));
+            s7.Rd(IPS7.DA.Merker, 0, 10, 8, r);
+            Assert.Equal("PLC text", System.Text.Encoding.ASCII.GetString(r, 0, 8));
+            Assert.Equal(0, s7.Rd(IPS7.DA.Merker, 0, 10, 8, cr));
+            Assert.Equal(cw, cr);
             s7.Close();
         }
 
@@ -197,14 +204,16 @@ namespace IPS7Lnk.Tests
             s7.Wr(IPS7.DA.DB, 10, 4, 2.5);
             s7.Wr(IPS7.DA.DB, 100, 0, 1, new byte[] { 20 });
             s7.Wr(IPS7.DA.DB, 100, 0, "abc");
-            IPS7RdMulti[] rq = { new IPS7RdMulti(), new IPS7RdMulti(), new IPS7RdMulti() };
+            IPS7RdMulti[] rq = { new IPS7RdMulti(), new IPS7RdMulti(), new IPS7RdMulti(), new IPS7RdMulti() };
             short[] words = new short[2];
+            byte[] bytes = new byte[2];
             double[] reals = new double[1];
             string text = null;
             rq[0].Int16('D', 10, 0, 2, words);
             rq[1].Real('D', 10, 4, 1, reals);
             rq[2].String('D', 100, 0, 10, ref text);
-            Assert.Equal(0, s7.RdMultiBuffered(rq, 3));
+            rq[3].Byte('D', 10, 1, 2, bytes); // start, then count
+            Assert.Equal(0, s7.RdMultiBuffered(rq, 4));
             Assert.Equal(new short[2], words); // the values wait in the requests
             Assert.Equal(0, rq[0].GetData(words));
             Assert.Equal(new short[] { -3, 0x1234 }, words);
@@ -212,6 +221,8 @@ namespace IPS7Lnk.Tests
             Assert.Equal(2.5, reals[0]);
             Assert.Equal(0, rq[2].GetData(ref text));
             Assert.Equal("abc", text);
+            Assert.Equal(0, rq[3].GetData(bytes));
+            Assert.Equal(new byte[] { 0xFD, 0x12 }, bytes);
             s7.Close();
         }
 
@@ -241,6 +252,16 @@ namespace IPS7Lnk.Tests
             Assert.Equal(new byte[] { 0, 1, 1, 1 }, bits);
             Assert.Equal(new[] { 0, 0, IPS7.Result.E_SUPPORT_NO_BITARRAY, IPS7.Result.E_NODATA, IPS7.Result.E_PC_S7_DATATYPE_BAD_REL },
                 Array.ConvertAll(rq, r => r.Result));
+
+            // an array that the collector may move (set up on a thread of its own, so that no stack
+            // of this one holds it) is still filled
+            byte[][] held = new byte[1][];
+            System.Threading.Thread t = new System.Threading.Thread(() => rq[1].Bit('E', 0, 10, 6, 4, held[0] = new byte[4]));
+            t.Start();
+            t.Join();
+            GC.Collect();
+            Assert.Equal(0, s7.RdMulti(new[] { rq[1] }, 1));
+            Assert.Equal(new byte[] { 0, 1, 1, 1 }, held[0]);
             s7.Close();
         }
 
