@@ -371,7 +371,7 @@ namespace CsIPS7LnkDemo
             this.Start.AutoCompleteCustomSource.AddRange(new string[] {
             "1234567890"});
             this.Start.Location = new System.Drawing.Point(256, 148);
-            this.Start.MaxLength = 3;
+            this.Start.MaxLength = 5;
             this.Start.Name = "Start";
             this.Start.Size = new System.Drawing.Size(42, 20);
             this.Start.TabIndex = 31;

@@ -81,7 +81,7 @@ namespace CsIPS7LnkDemo
                 new System.IO.FileInfo(
                 System.Reflection.Assembly.GetExecutingAssembly().Location);
             // Set up the help file
-            helpProvider.HelpNamespace = fi.DirectoryName + "\\ips7lnk.chm";
+            helpProvider.HelpNamespace = System.IO.Path.Combine(fi.DirectoryName, "ips7lnk.chm");
             // The timer runs from startup; StatusTimer_Tick queries the library only once
             // m_bOpened is set.
             StatusTimer.Start();
@@ -108,6 +108,8 @@ namespace CsIPS7LnkDemo
             cbChannel.Enabled = cbPlcType.Enabled = Rack.Enabled = Slot.Enabled =
                 btnOpen.Enabled = IPAddress.Enabled = checkUseKeepAlive.Enabled =
                     KeepAliveInterval.Enabled = KeepAliveTime.Enabled = !bOpened;
+            // Narrows the read buttons and DBNr to the selected data area.
+            cbDataArea_SelectedIndexChanged(this, EventArgs.Empty);
             ShowConnectStatus();
         }
 
@@ -124,8 +126,13 @@ namespace CsIPS7LnkDemo
                     this.Text);
                 return;
             }
-            m_uRackNr = uint.Parse(Rack.Text);
-            m_uSlotNr = uint.Parse(Slot.Text);
+            if (!uint.TryParse(Rack.Text, out m_uRackNr) || !uint.TryParse(Slot.Text, out m_uSlotNr))
+            {
+                MessageBox.Show(
+                    "Bitte Rack und Slot eingeben. / Please enter rack and slot.",
+                    this.Text);
+                return;
+            }
             m_uChannel = (uint)cbChannel.SelectedIndex;
             m_uPlcType = (uint)cbPlcType.SelectedIndex;
             m_bUseKeepAlive = checkUseKeepAlive.Checked;
@@ -590,7 +597,7 @@ namespace CsIPS7LnkDemo
 
         private void btnHelp_Click(object sender, EventArgs e)
         {
-            Help.ShowHelp(this, "ips7lnk.chm");
+            Help.ShowHelp(this, helpProvider.HelpNamespace);
         }
 
         private void btnRdMulti_Click(object sender, EventArgs e)

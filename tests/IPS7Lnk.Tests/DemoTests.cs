@@ -242,7 +242,9 @@ namespace IPS7Lnk.Tests
                 Assert.Equal(new[] { "E0.0", "1", "0x01", "'\u0001'" }, rows[2]);  // 0x41: bits 1, 0, ...
                 Assert.Equal(new[] { "E0.1", "0", "0x00", "' '" }, rows[3]);
                 Assert.Equal(new[] { "EB0", "65", "0x41", "'A'" }, rows[34]);
+                Assert.Equal(new[] { "EB1", "66", "0x42", "'B'" }, rows[35]);
                 Assert.Equal(new[] { "DB10.DBW0", "16320", "0x3FC0", "'?\u00C0'" }, rows[54]);
+                Assert.Equal("DB10.DBW2", rows[55][0]);
                 Assert.Equal(new[] { "DB10.DBD4", 2.5.ToString("F") }, rows[65]);
                 Assert.Equal(new[] { "T 14", "1000", "0x000003E8", "'  \u0003\u00E8'" }, rows[83]);
                 Assert.Equal(new[] { "DB100.DBB0", "Hello", " 48 65 6C 6C 6F" }, rows[84]);
