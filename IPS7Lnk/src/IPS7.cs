@@ -415,9 +415,9 @@ namespace IPS7Lnk
 			Int32 ret;
 			Int16 lBuf;
 			
-			// The signed overload reuses the word call through a pointer cast, so no bit pattern
+			// The signed overload reuses the word call through its void* form, so no bit pattern
 			// is converted.
-			ret = IPS7RdPlcW(m_Ref, DataArea,  DBNo,  Start, 1, (Int16*) &lBuf);
+			ret = IPS7RdPlcW(m_Ref, DataArea,  DBNo,  Start, 1, &lBuf);
 			if(ret == 0) Buf = lBuf;
 			return ret;
 		}
@@ -466,7 +466,7 @@ namespace IPS7Lnk
 			Int32 ret;
 			Int32  lBuf;
 			
-			ret = IPS7RdDW(m_Ref, DataArea,  DBNo,  Start, 1, (Int32*) &lBuf);
+			ret = IPS7RdDW(m_Ref, DataArea,  DBNo,  Start, 1, &lBuf);
 			if(ret == 0) Buf = lBuf;
 			return ret;
 		}
@@ -489,10 +489,7 @@ namespace IPS7Lnk
 		/// </summary>
 		public int Wr(Char DataArea, UInt32 DBNo, UInt32 Start, String Buf)
 		{
-			Int32 ret;
-			
-			ret = IPS7WrStr(m_Ref, DataArea,  DBNo,  Start, Buf);
-			return ret;
+			return IPS7WrStr(m_Ref, DataArea,  DBNo,  Start, Buf);
 		}
 		
 		/// <summary>
@@ -531,17 +528,11 @@ namespace IPS7Lnk
 		}
 		
 		/// <summary>
-		/// Single values are copied into a local so that a pointer to them can be passed as a
-		/// one-element buffer.
+		/// A pointer to the value itself is passed as a one-element buffer.
 		/// </summary>
 		public unsafe Int32 Wr(Char DataArea, UInt32 DBNo, UInt32 Start, UInt16 Value)
 		{
-			Int32 ret;
-			UInt16 lBuf;
-			
-			lBuf = Value;
-			ret = IPS7WrPlcW(m_Ref, DataArea,  DBNo,  Start, 1, (UInt16*) &lBuf);
-			return ret;
+			return IPS7WrPlcW(m_Ref, DataArea,  DBNo,  Start, 1, &Value);
 		}
 		
 		public unsafe Int32 Wr(Char DataArea, UInt32 DBNo, UInt32 Start, UInt32 Cnt, UInt16[] Buf)
@@ -572,22 +563,12 @@ namespace IPS7Lnk
 
 		public unsafe Int32 Wr(Char DataArea, UInt32 DBNo, UInt32 Start, Int16 Value)
 		{
-			Int32 ret;
-			Int16 lBuf;
-			
-			lBuf = Value;
-			ret = IPS7WrPlcW(m_Ref, DataArea,  DBNo,  Start, 1, (Int16*) &lBuf);
-			return ret;
+			return IPS7WrPlcW(m_Ref, DataArea,  DBNo,  Start, 1, &Value);
 		}
 
 		public unsafe Int32 Wr(Char DataArea, UInt32 DBNo, UInt32 Start, UInt32 Value)
 		{
-			Int32 ret;
-			UInt32 lBuf;
-			
-			lBuf = Value;
-			ret = IPS7WrDW(m_Ref, DataArea,  DBNo,  Start, 1, (UInt32*) &lBuf);
-			return ret;
+			return IPS7WrDW(m_Ref, DataArea,  DBNo,  Start, 1, &Value);
 		}
 
 		public unsafe Int32 Wr(Char DataArea, UInt32 DBNo, UInt32 Start, UInt32 Cnt, UInt32[] Buf)
@@ -605,12 +586,7 @@ namespace IPS7Lnk
 
 		public unsafe Int32 Wr(Char DataArea, UInt32 DBNo, UInt32 Start, Int32 Value)
 		{
-			Int32 ret;
-			Int32 lBuf;
-			
-			lBuf = Value;
-			ret = IPS7WrDW(m_Ref, DataArea,  DBNo,  Start, 1, (Int32*) &lBuf);
-			return ret;
+			return IPS7WrDW(m_Ref, DataArea,  DBNo,  Start, 1, &Value);
 		}
 
 		public unsafe Int32 Wr(Char DataArea, UInt32 DBNo, UInt32 Start, UInt32 Cnt, Int32[] Buf)
@@ -633,33 +609,25 @@ namespace IPS7Lnk
 		public unsafe Int32 WrB(Char DataArea, UInt32 DBNo,
 			UInt32 Start, UInt32 Cnt, Byte* Buf)
 		{
-			Int32 ret;
-			ret = IPS7WrB(m_Ref, DataArea,  DBNo,  Start, Cnt, Buf);
-			return ret;
+			return IPS7WrB(m_Ref, DataArea,  DBNo,  Start, Cnt, Buf);
 		}
 		
 		public unsafe Int32 WrW(Char DataArea, UInt32 DBNo,
 			UInt32 Start, UInt32 Cnt, UInt16* Buf)
 		{
-			Int32 ret;
-			ret = IPS7WrPlcW(m_Ref, DataArea,  DBNo,  Start, Cnt, Buf);
-			return ret;
+			return IPS7WrPlcW(m_Ref, DataArea,  DBNo,  Start, Cnt, Buf);
 		}
 
 		public unsafe Int32 RdB(Char DataArea, UInt32 DBNo,
 			UInt32 Start, UInt32 Cnt, Byte* Buf)
 		{
-			Int32 ret;
-			ret = IPS7RdB(m_Ref, DataArea,  DBNo,  Start, Cnt, Buf);
-			return ret;
+			return IPS7RdB(m_Ref, DataArea,  DBNo,  Start, Cnt, Buf);
 		}
 
 		public unsafe Int32 RdW(Char DataArea, UInt32 DBNo,
 			UInt32 Start, UInt32 Cnt, UInt16* Buf)
 		{
-			Int32 ret;
-			ret = IPS7RdPlcW(m_Ref, DataArea,  DBNo,  Start, Cnt, Buf);
-			return ret;
+			return IPS7RdPlcW(m_Ref, DataArea,  DBNo,  Start, Cnt, Buf);
 		}
 
 		/// <summary>
@@ -691,12 +659,7 @@ namespace IPS7Lnk
 
 		public unsafe Int32 Wr(Char DataArea, UInt32 DBNo, UInt32 Start, double Value)
 		{
-			Int32 ret;
-			double lBuf;
-			
-			lBuf = Value;
-			ret = IPS7WrReal(m_Ref, DataArea,  DBNo,  Start, 1, (double*) &lBuf);
-			return ret;
+			return IPS7WrReal(m_Ref, DataArea,  DBNo,  Start, 1, &Value);
 		}
 
 		public unsafe Int32 Wr(Char DataArea, UInt32 DBNo, UInt32 Start, UInt32 Cnt, double[] Buf)
@@ -747,23 +710,17 @@ namespace IPS7Lnk
 		public Int32 WrBit(Char DataArea, UInt32 DBNo,
 			UInt32 Byte, UInt32 Bit, UInt32 Value)
 		{
-			Int32 ret;
-			ret = IPS7WrBit(m_Ref, DataArea, DBNo, Byte, Bit, Value);
-			return ret;
+			return IPS7WrBit(m_Ref, DataArea, DBNo, Byte, Bit, Value);
 		}
 
 		public int SetBit(Char DataArea, UInt32 DBNo, UInt32 Byte, UInt32 Bit)
 		{
-			Int32 ret;
-			ret = IPS7SetBit(m_Ref, DataArea, DBNo, Byte, Bit);
-			return ret;
+			return IPS7SetBit(m_Ref, DataArea, DBNo, Byte, Bit);
 		}
 
 		public int ResetBit(Char DataArea, UInt32 DBNo, UInt32 Byte, UInt32 Bit)
 		{
-			Int32 ret;
-			ret = IPS7ResetBit(m_Ref, DataArea, DBNo, Byte, Bit);
-			return ret;
+			return IPS7ResetBit(m_Ref, DataArea, DBNo, Byte, Bit);
 		}
 
 		/// <summary>
@@ -999,10 +956,8 @@ namespace IPS7Lnk
 	/// </summary>
 	public Int32 SetPLCTime(DateTime PlcTime)
 	{
-		Int32 Result;
-		Result = IPS7SetPLCTime(m_Ref, PlcTime.Year, PlcTime.Month, PlcTime.Day, 
+		return IPS7SetPLCTime(m_Ref, PlcTime.Year, PlcTime.Month, PlcTime.Day, 
 			PlcTime.Hour, PlcTime.Minute, PlcTime.Second, PlcTime.Millisecond);
-		return Result;
 	}
     }
 }
