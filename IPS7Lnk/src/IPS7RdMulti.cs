@@ -54,21 +54,6 @@ namespace IPS7Lnk
         internal GCHandle m_Pin;
 
         /// <summary>
-        /// Kind codes written to Rq.DataType. The numbers themselves are what the request carries,
-        /// so they must not be renumbered.
-        /// </summary>
-        private const int S7DataType_BIT = 0;
-        private const int S7DataType_BYTE = 1;
-        private const int S7DataType_WORD = 2;
-        private const int S7DataType_INT16 = 3;
-        private const int S7DataType_DWORD = 4;
-        private const int S7DataType_INT32 = 5;
-        private const int S7DataType_Real = 6;
-        private const int S7DataType_Timer = 7;
-        private const int S7DataType_Counter = 8;
-        private const int S7DataType_String = 9;
-
-        /// <summary>
         /// A Result of -1 means GetData copies nothing and returns -1 until a read has completed
         /// with Result 0.
         /// </summary>
@@ -131,32 +116,32 @@ namespace IPS7Lnk
         { SetData(DataArea, DBNr, Cnt, Start, StartBit, S7DataType, PCDataType); }
 
         private void SDBit(char DataArea, int DBNr, int Cnt, int Start, int StartBit, PCDataType PCDataType)
-        { SD(DataArea, DBNr, Cnt, Start, StartBit, S7DataType_BIT, PCDataType); }
+        { SD(DataArea, DBNr, Cnt, Start, StartBit, S7DataTypes.IPS7_BIT, PCDataType); }
 
         private void SDByte(char DataArea, int DBNr, int Cnt, int Start, PCDataType PCDataType)
-        { SD(DataArea, DBNr, Cnt, Start, 0, S7DataType_BYTE, PCDataType); }
+        { SD(DataArea, DBNr, Cnt, Start, 0, S7DataTypes.IPS7_BYTE, PCDataType); }
 
         private void SDWord(char DataArea, int DBNr, int Cnt, int Start, PCDataType PCDataType)
-        { SD(DataArea, DBNr, Cnt, Start, 0, S7DataType_WORD, PCDataType); }
+        { SD(DataArea, DBNr, Cnt, Start, 0, S7DataTypes.IPS7_WORD, PCDataType); }
         private void SDInt16(char DataArea, int DBNr, int Cnt, int Start, PCDataType PCDataType)
-        { SD(DataArea, DBNr, Cnt, Start, 0, S7DataType_INT16, PCDataType); }
+        { SD(DataArea, DBNr, Cnt, Start, 0, S7DataTypes.IPS7_INT, PCDataType); }
 
         private void SDDWord(char DataArea, int DBNr, int Cnt, int Start, PCDataType PCDataType)
-        { SD(DataArea, DBNr, Cnt, Start, 0, S7DataType_DWORD, PCDataType); }
+        { SD(DataArea, DBNr, Cnt, Start, 0, S7DataTypes.IPS7_DWORD, PCDataType); }
         private void SDInt32(char DataArea, int DBNr, int Cnt, int Start, PCDataType PCDataType)
-        { SD(DataArea, DBNr, Cnt, Start, 0, S7DataType_INT32, PCDataType); }
+        { SD(DataArea, DBNr, Cnt, Start, 0, S7DataTypes.IPS7_DINT, PCDataType); }
 
         private void SDReal(char DataArea, int DBNr, int Cnt, int Start, PCDataType PCDataType)
-        { SD(DataArea, DBNr, Cnt, Start, 0, S7DataType_Real, PCDataType); }
+        { SD(DataArea, DBNr, Cnt, Start, 0, S7DataTypes.IPS7_REAL, PCDataType); }
 
         private void SDTimer(char DataArea, int DBNr, int Cnt, int Start, PCDataType PCDataType)
-        { SD(DataArea, DBNr, Cnt, Start, 0, S7DataType_Timer, PCDataType); }
+        { SD(DataArea, DBNr, Cnt, Start, 0, S7DataTypes.IPS7_TIMER, PCDataType); }
 
         private void SDCounter(char DataArea, int DBNr, int Cnt, int Start, PCDataType PCDataType)
-        { SD(DataArea, DBNr, Cnt, Start, 0, S7DataType_Counter, PCDataType); }
+        { SD(DataArea, DBNr, Cnt, Start, 0, S7DataTypes.IPS7_COUNTER, PCDataType); }
 
         private void SDString(char DataArea, int DBNr, int Cnt, int Start, PCDataType PCDataType)
-        { SD(DataArea, DBNr, Cnt, Start, 0, S7DataType_String, PCDataType); }
+        { SD(DataArea, DBNr, Cnt, Start, 0, S7DataTypes.IPS7_STRING, PCDataType); }
 
         /// <summary>
         /// Copies m_BufLen bytes from src to dst and chooses the direction so that overlapping
@@ -232,11 +217,11 @@ namespace IPS7Lnk
         /// element count with Cnt, so an empty array gives -20 for any Cnt above 0.
         /// </summary>
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, byte[] Buf)
-        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.BYTE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.BYTE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, ref sbyte Buf)
         { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.BYTE); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, sbyte[] Buf)
-        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.BYTE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.BYTE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         /// <summary>
         /// A char target is set up with the INT16 size of two bytes, which matches the size of a
         /// char.
@@ -244,31 +229,31 @@ namespace IPS7Lnk
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, ref char Buf)
         { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.INT16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, char[] Buf)
-        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, ref short Buf)
         { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.INT16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, short[] Buf)
-        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, ref ushort Buf)
         { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.WORD16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, ushort[] Buf)
-        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.WORD16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.WORD16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, ref int Buf)
         { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.INT32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, int[] Buf)
-        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.INT32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.INT32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, ref uint Buf)
         { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.WORD32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, uint[] Buf)
-        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.WORD32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.WORD32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, ref float Buf)
         { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.FLOAT); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, float[] Buf)
-        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, ref double Buf)
         { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.DOUBLE); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Bit(char DataArea, int DBNr, int Start, int StartBit, int Cnt, double[] Buf)
-        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDBit(DataArea, DBNr, Cnt, Start, StartBit, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
 
         /// <summary>
         /// Byte and the later groups pass StartBit 0. Only the S7 kind code and the PC element size
@@ -277,39 +262,39 @@ namespace IPS7Lnk
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, ref byte Buf)
         { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.BYTE); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, byte[] Buf)
-        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.BYTE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.BYTE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, ref sbyte Buf)
         { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.BYTE); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, sbyte[] Buf)
-        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.BYTE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.BYTE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, ref short Buf)
         { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, short[] Buf)
-        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, ref char Buf)
         { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, char[] Buf)
-        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, ref ushort Buf)
         { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.WORD16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, ushort[] Buf)
-        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.WORD16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.WORD16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, ref int Buf)
         { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, int[] Buf)
-        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, ref uint Buf)
         { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, uint[] Buf)
-        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, ref float Buf)
         { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, float[] Buf)
-        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, ref double Buf)
         { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Byte(char DataArea, int DBNr, int Start, int Cnt, double[] Buf)
-        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDByte(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
 
         /// <summary>
         /// Word overloads reuse the same setup pattern with the WORD kind code. The choice of
@@ -318,31 +303,31 @@ namespace IPS7Lnk
         public int Word(char DataArea, int DBNr, int Start, int Cnt, ref short Buf)
         { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Word(char DataArea, int DBNr, int Start, int Cnt, short[] Buf)
-        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Word(char DataArea, int DBNr, int Start, int Cnt, ref char Buf)
         { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Word(char DataArea, int DBNr, int Start, int Cnt, char[] Buf)
-        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Word(char DataArea, int DBNr, int Start, int Cnt, ref ushort Buf)
         { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.WORD16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Word(char DataArea, int DBNr, int Start, int Cnt, ushort[] Buf)
-        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.WORD16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.WORD16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Word(char DataArea, int DBNr, int Start, int Cnt, ref int Buf)
         { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Word(char DataArea, int DBNr, int Start, int Cnt, int[] Buf)
-        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Word(char DataArea, int DBNr, int Start, int Cnt, ref uint Buf)
         { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Word(char DataArea, int DBNr, int Start, int Cnt, uint[] Buf)
-        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Word(char DataArea, int DBNr, int Start, int Cnt, ref float Buf)
         { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Word(char DataArea, int DBNr, int Start, int Cnt, float[] Buf)
-        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Word(char DataArea, int DBNr, int Start, int Cnt, ref double Buf)
         { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Word(char DataArea, int DBNr, int Start, int Cnt, double[] Buf)
-        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDWord(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
 
         /// <summary>
         /// Int16 overloads follow the same pattern with the INT16 kind code.
@@ -350,31 +335,31 @@ namespace IPS7Lnk
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, ref short Buf)
         { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, short[] Buf)
-        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, ref char Buf)
         { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, char[] Buf)
-        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, ref ushort Buf)
         { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.WORD16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, ushort[] Buf)
-        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.WORD16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.WORD16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, ref int Buf)
         { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, int[] Buf)
-        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, ref uint Buf)
         { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, uint[] Buf)
-        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, ref float Buf)
         { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, float[] Buf)
-        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, ref double Buf)
         { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Int16(char DataArea, int DBNr, int Start, int Cnt, double[] Buf)
-        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDInt16(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
 
         /// <summary>
         /// DWord overloads accept only targets of 4 or 8 bytes per element: int, uint, float and
@@ -383,19 +368,19 @@ namespace IPS7Lnk
         public int DWord(char DataArea, int DBNr, int Start, int Cnt, ref int Buf)
         { SDDWord(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int DWord(char DataArea, int DBNr, int Start, int Cnt, int[] Buf)
-        { SDDWord(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDDWord(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int DWord(char DataArea, int DBNr, int Start, int Cnt, ref uint Buf)
         { SDDWord(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int DWord(char DataArea, int DBNr, int Start, int Cnt, uint[] Buf)
-        { SDDWord(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDDWord(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int DWord(char DataArea, int DBNr, int Start, int Cnt, ref float Buf)
         { SDDWord(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int DWord(char DataArea, int DBNr, int Start, int Cnt, float[] Buf)
-        { SDDWord(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDDWord(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int DWord(char DataArea, int DBNr, int Start, int Cnt, ref double Buf)
         { SDDWord(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int DWord(char DataArea, int DBNr, int Start, int Cnt, double[] Buf)
-        { SDDWord(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDDWord(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
 
         /// <summary>
         /// Int32 overloads follow the same pattern with the INT32 kind code.
@@ -403,19 +388,19 @@ namespace IPS7Lnk
         public int Int32(char DataArea, int DBNr, int Start, int Cnt, ref int Buf)
         { SDInt32(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Int32(char DataArea, int DBNr, int Start, int Cnt, int[] Buf)
-        { SDInt32(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDInt32(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Int32(char DataArea, int DBNr, int Start, int Cnt, ref uint Buf)
         { SDInt32(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Int32(char DataArea, int DBNr, int Start, int Cnt, uint[] Buf)
-        { SDInt32(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDInt32(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Int32(char DataArea, int DBNr, int Start, int Cnt, ref float Buf)
         { SDInt32(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Int32(char DataArea, int DBNr, int Start, int Cnt, float[] Buf)
-        { SDInt32(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDInt32(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Int32(char DataArea, int DBNr, int Start, int Cnt, ref double Buf)
         { SDInt32(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Int32(char DataArea, int DBNr, int Start, int Cnt, double[] Buf)
-        { SDInt32(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDInt32(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
 
         /// <summary>
         /// Real overloads accept only float and double targets.
@@ -423,11 +408,11 @@ namespace IPS7Lnk
         public int Real(char DataArea, int DBNr, int Start, int Cnt, ref float Buf)
         { SDReal(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Real(char DataArea, int DBNr, int Start, int Cnt, float[] Buf)
-        { SDReal(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDReal(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Real(char DataArea, int DBNr, int Start, int Cnt, ref double Buf)
         { SDReal(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Real(char DataArea, int DBNr, int Start, int Cnt, double[] Buf)
-        { SDReal(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDReal(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
 
         /// <summary>
         /// Requests Cnt + 1 elements so that m_Buf has room for one byte beyond the text, which
@@ -444,19 +429,19 @@ namespace IPS7Lnk
         public int Timer(char DataArea, int DBNr, int Start, int Cnt, ref int Buf)
         { SDTimer(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Timer(char DataArea, int DBNr, int Start, int Cnt, int[] Buf)
-        { SDTimer(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDTimer(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Timer(char DataArea, int DBNr, int Start, int Cnt, ref uint Buf)
         { SDTimer(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Timer(char DataArea, int DBNr, int Start, int Cnt, uint[] Buf)
-        { SDTimer(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDTimer(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Timer(char DataArea, int DBNr, int Start, int Cnt, ref float Buf)
         { SDTimer(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Timer(char DataArea, int DBNr, int Start, int Cnt, float[] Buf)
-        { SDTimer(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDTimer(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Timer(char DataArea, int DBNr, int Start, int Cnt, ref double Buf)
         { SDTimer(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Timer(char DataArea, int DBNr, int Start, int Cnt, double[] Buf)
-        { SDTimer(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDTimer(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
 
         /// <summary>
         /// Counter overloads follow the same pattern with the Counter kind code.
@@ -464,31 +449,31 @@ namespace IPS7Lnk
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, ref short Buf)
         { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, short[] Buf)
-        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, ref char Buf)
         { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, char[] Buf)
-        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.INT16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, ref ushort Buf)
         { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.WORD16); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, ushort[] Buf)
-        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.WORD16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.WORD16); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, ref int Buf)
         { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, int[] Buf)
-        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.INT32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, ref uint Buf)
         { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, uint[] Buf)
-        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.WORD32); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, ref float Buf)
         { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, float[] Buf)
-        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.FLOAT); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, ref double Buf)
         { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(ref Buf); m_ErrMemSize = 0; return m_ErrMemSize; }
         public int Counter(char DataArea, int DBNr, int Start, int Cnt, double[] Buf)
-        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : -20); return m_ErrMemSize; }
+        { SDCounter(DataArea, DBNr, Cnt, Start, PCDataType.DOUBLE); pP(Buf); m_ErrMemSize = (Buf.GetLength(0) >= Cnt ? 0 : IPS7.Result.E_PC_BUFSIZE); return m_ErrMemSize; }
 
         /// <summary>
         /// These properties read and write the request fields directly. Setting Cnt or PcDataType
