@@ -142,14 +142,14 @@ namespace CsIPS7LnkDemo
             {
                 case 0:
                     if (m_uChannel == 0)
-                        m_uAccessMode = 0;
-                    else m_uAccessMode = 1;
+                        m_uAccessMode = IPS7.AM.OP_S7300_400;
+                    else m_uAccessMode = IPS7.AM.PG_S7300_400;
                     break;
                 case 1:
                     if (m_uChannel == 0)
-                        m_uAccessMode = 0;
+                        m_uAccessMode = IPS7.AM.OP_S7300_400;
                     else
-                        m_uAccessMode = 1;
+                        m_uAccessMode = IPS7.AM.PG_S7300_400;
                     // Type 1 always opens on rack 0, slot 1, whatever was typed. The values are
                     // written back so the fields show what was used.
                     m_uRackNr = 0;
@@ -158,10 +158,10 @@ namespace CsIPS7LnkDemo
                     Slot.Text = m_uSlotNr.ToString();
                     break;
                 case 2:
-                    m_uAccessMode = 2;
+                    m_uAccessMode = IPS7.AM.S7200;
                     break;
                 case 3:
-                    m_uAccessMode = 3;
+                    m_uAccessMode = IPS7.AM.SiemensLogo;
                     break;
             }
             int retval = Plc.OpenEx(IPAddress.Text,
@@ -212,19 +212,19 @@ namespace CsIPS7LnkDemo
             string s;
             switch (Err)
             {
-                case 0:
+                case IPS7.Result.E_NOERR:
                     s = "Aktion erfolgreich. / Action was successfull!";
                     break;
-                case -1:
+                case IPS7.Result.E_TIMEOUT:
                     s = "Zeitüberlauf! / Timeout!";
                     break;
-                case 2:
+                case IPS7.Result.E_NODATA:
                     s = "Datenbereich oder DB nicht vorhanden. / Data area DB does not exist!";
                     break;
                 default:
                     if (Err == 4660)
                         s = "Demozeit ist abgelaufen (neu starten). / The demo period has expired (restart).";
-                    else if (Err == -7)
+                    else if (Err == IPS7.Result.E_SOCKERR)
                     {
                         // The socket error is read when the message is built, not when the failing
                         // call returned.
@@ -234,27 +234,27 @@ namespace CsIPS7LnkDemo
                             "Socketfehler Nr: {0:D} aufgetreten. / Socket error no:{1:D} occurred!",
                             i, i);
                     }
-                    else if (Err == -11)
+                    else if (Err == IPS7.Result.E_TYPE_NOTSUPPORTED)
                     {
                         s = "Datentyp oder Format wird nicht unterstützt! / Data type or data format not supported!";
                     }
-                    else if (Err == -20)
+                    else if (Err == IPS7.Result.E_PC_BUFSIZE)
                     {
                         s = "Das übergebene Array hat zuwenig Elemente. / The Array you passed is to small.";
                     }
-                    else if (Err == -21)
+                    else if (Err == IPS7.Result.E_ALREADY_OPENED)
                     {
                         s = "Die Open-Funktion wurde bereits aufgerufen. / The Open was called already.";
                     }
-                    else if (Err == -30)
+                    else if (Err == IPS7.Result.E_BADDATATYPE)
                     {
                         s = "Multi-Access : Gewünschter SPS oder PC Datentyp nicht möglich / desired PLC or PC data type not available";
                     }
-                    else if (Err == -31)
+                    else if (Err == IPS7.Result.E_PC_S7_DATATYPE_BAD_REL)
                     {
                         s = "Multi-Access : PC und S7-Datentyp stehen int falscher Relation / PC and S7 -datatype beeing in bad relations";
                     }
-                    else if (Err == -32)
+                    else if (Err == IPS7.Result.E_BADDATACOUNT)
                     {
                         s = "Multi-Access : SPS liefert falsche Anzahl an Daten / PLC sends bad count of data";
                     }
@@ -273,8 +273,7 @@ namespace CsIPS7LnkDemo
         /// </summary>
         void ShowStatus()
         {
-            string sStatusText = GetResultString(m_Err);
-            Status.Text = sStatusText;
+            Status.Text = GetResultString(m_Err);
             if (m_Err != 0)
                 Status.BackColor = System.Drawing.Color.LightPink;
             else
@@ -617,33 +616,33 @@ namespace CsIPS7LnkDemo
             // display reads from that index. The ranges used (doubles at 0 and 60, bytes at 0 and
             // 40, words at 10, dwords at 100) must not overlap for the counts requested.
             Rqa[Rqs].Int16('D', 10, 0, 2, ref m_DoubleBuf[0]);
-            Rqa[Rqs].UserData0 = 2; // type der anzeige ( MyDataType.Real )
+            Rqa[Rqs].UserData0 = (int)MyDataType.Real; // type der anzeige
             Rqa[Rqs].UserData1 = 0;
             Rqs++;
             // The display reads one m_ByteBuf element per bit, starting at UserData1 = 0. The bits
             // must therefore stay below index 40, where the byte request begins.
             Rqa[Rqs].Bit('E', 0, 0, 0, 32, m_ByteBuf);
-            Rqa[Rqs].UserData0 = 4; // type der anzeige ( MyDataType.Bit )
+            Rqa[Rqs].UserData0 = (int)MyDataType.Bit; // type der anzeige
             Rqa[Rqs].UserData1 = 0;
             Rqs++;
             Rqa[Rqs].Byte('E', 0, 0, 20, ref m_ByteBuf[40]);
-            Rqa[Rqs].UserData0 = 0; // type der anzeige ( MyDataType.Byte )
+            Rqa[Rqs].UserData0 = (int)MyDataType.Byte; // type der anzeige
             Rqa[Rqs].UserData1 = 40;
             Rqs++;
             Rqa[Rqs].Word('D', 10, 0, 10, ref m_WordBuf[10]);
-            Rqa[Rqs].UserData0 = 1; // type der anzeige ( MyDataType.Word )
+            Rqa[Rqs].UserData0 = (int)MyDataType.Word; // type der anzeige
             Rqa[Rqs].UserData1 = 10;
             Rqs++;
             Rqa[Rqs].Real('D', 10, 0, 10, ref m_DoubleBuf[60]);
-            Rqa[Rqs].UserData0 = 2; // type der anzeige ( MyDataType.Real )
+            Rqa[Rqs].UserData0 = (int)MyDataType.Real; // type der anzeige
             Rqa[Rqs].UserData1 = 60;
             Rqs++;
             Rqa[Rqs].Timer('T', 0, 5, 10, ref m_DWordBuf[100]);
-            Rqa[Rqs].UserData0 = 3; // type der anzeige ( MyDataType.DWord )
+            Rqa[Rqs].UserData0 = (int)MyDataType.DWord; // type der anzeige
             Rqa[Rqs].UserData1 = 100;
             Rqs++;
             Rqa[Rqs].String('D', 100, 0, 10, ref m_StrBuf[0]);
-            Rqa[Rqs].UserData0 = 5; // type der anzeige ( MyDataType.String )
+            Rqa[Rqs].UserData0 = (int)MyDataType.String; // type der anzeige
             Rqa[Rqs].UserData1 = 0;
             Rqs++;
             // This is the overall result. Each request also keeps its own Result, which
