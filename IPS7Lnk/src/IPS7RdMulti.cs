@@ -74,15 +74,15 @@ namespace IPS7Lnk
         /// overload per element type so that scalar refs resolve without a cast. Such a variable is
         /// not pinned here: a ref into an array must stay fixed by the caller until the read is done.
         /// </summary>
-        unsafe private void pP(ref byte Buf) { unsafe { fixed (byte* pP = &Buf) { Rq.Data = pP; } } }
-        unsafe private void pP(ref sbyte Buf) { unsafe { fixed (sbyte* pP = &Buf) { Rq.Data = pP; } } }
-        unsafe private void pP(ref char Buf) { unsafe { fixed (char* pP = &Buf) { Rq.Data = pP; } } }
-        unsafe private void pP(ref ushort Buf) { unsafe { fixed (ushort* pP = &Buf) { Rq.Data = pP; } } }
-        unsafe private void pP(ref short Buf) { unsafe { fixed (short* pP = &Buf) { Rq.Data = pP; } } }
-        unsafe private void pP(ref uint Buf) { unsafe { fixed (uint* pP = &Buf) { Rq.Data = pP; } } }
-        unsafe private void pP(ref int Buf) { unsafe { fixed (int* pP = &Buf) { Rq.Data = pP; } } }
-        unsafe private void pP(ref float Buf) { unsafe { fixed (float* pP = &Buf) { Rq.Data = pP; } } }
-        unsafe private void pP(ref double Buf) { unsafe { fixed (double* pP = &Buf) { Rq.Data = pP; } } }
+        unsafe private void pP(ref byte Buf) { fixed (byte* pP = &Buf) { Rq.Data = pP; } }
+        unsafe private void pP(ref sbyte Buf) { fixed (sbyte* pP = &Buf) { Rq.Data = pP; } }
+        unsafe private void pP(ref char Buf) { fixed (char* pP = &Buf) { Rq.Data = pP; } }
+        unsafe private void pP(ref ushort Buf) { fixed (ushort* pP = &Buf) { Rq.Data = pP; } }
+        unsafe private void pP(ref short Buf) { fixed (short* pP = &Buf) { Rq.Data = pP; } }
+        unsafe private void pP(ref uint Buf) { fixed (uint* pP = &Buf) { Rq.Data = pP; } }
+        unsafe private void pP(ref int Buf) { fixed (int* pP = &Buf) { Rq.Data = pP; } }
+        unsafe private void pP(ref float Buf) { fixed (float* pP = &Buf) { Rq.Data = pP; } }
+        unsafe private void pP(ref double Buf) { fixed (double* pP = &Buf) { Rq.Data = pP; } }
         /// <summary>
         /// An array is pinned in m_Pin, and Rq.Data points at its first element.
         /// </summary>
@@ -150,27 +150,24 @@ namespace IPS7Lnk
         /// </summary>
         unsafe internal void MemCpy(void* src, void* dst)
         {
-            unsafe
+            byte* dsrc = (byte*)src;
+            byte* ddst = (byte*)dst;
+
+            int cnt = m_BufLen;
+
+            // When the source lies above the destination, a forward copy reads each byte
+            // before it can be overwritten.
+            if (dsrc > ddst)
             {
-                byte* dsrc = (byte*)src;
-                byte* ddst = (byte*)dst;
-
-                int cnt = m_BufLen;
-
-                // When the source lies above the destination, a forward copy reads each byte
-                // before it can be overwritten.
-                if (dsrc > ddst)
-                {
-                    while (cnt-- != 0)
-                        *ddst++ = *dsrc++;
-                }
-                else if (dsrc < ddst)
-                {
-                    dsrc += cnt;
-                    ddst += cnt;
-                    while (cnt-- != 0)
-                        * --ddst = *--dsrc;
-                }
+                while (cnt-- != 0)
+                    *ddst++ = *dsrc++;
+            }
+            else if (dsrc < ddst)
+            {
+                dsrc += cnt;
+                ddst += cnt;
+                while (cnt-- != 0)
+                    * --ddst = *--dsrc;
             }
         }
 
@@ -180,29 +177,29 @@ namespace IPS7Lnk
         /// array only when Result is 0, and always returns Result. The destination must hold at
         /// least m_BufLen bytes, meaning the same element type and count that were used at setup.
         /// </summary>
-        unsafe public int GetData(ref byte Buf) { if (Rq.Result == 0) { unsafe { fixed (byte* pP = m_Buf) { fixed (byte* pB = &Buf) { MemCpy(pP, pB); } } } } return Rq.Result; }
-        unsafe public int GetData(byte[] Buf) { if (Rq.Result == 0) { unsafe { fixed (byte* pP = m_Buf) { fixed (byte* pB = Buf) { MemCpy(pP, pB); } } } } return Rq.Result; }
-        unsafe public int GetData(ref sbyte Buf) { if (Rq.Result == 0) { unsafe { fixed (byte* pP = m_Buf) { fixed (sbyte* pB = &Buf) { MemCpy(pP, pB); } } } } return Rq.Result; }
-        unsafe public int GetData(sbyte[] Buf) { if (Rq.Result == 0) { unsafe { fixed (byte* pP = m_Buf) { fixed (sbyte* pB = Buf) { MemCpy(pP, pB); } } } } return Rq.Result; }
-        unsafe public int GetData(ref char Buf) { if (Rq.Result == 0) { unsafe { fixed (byte* pP = m_Buf) { fixed (char* pB = &Buf) { MemCpy(pP, pB); } } } } return Rq.Result; }
-        unsafe public int GetData(char[] Buf) { if (Rq.Result == 0) { unsafe { fixed (byte* pP = m_Buf) { fixed (char* pB = Buf) { MemCpy(pP, pB); } } } } return Rq.Result; }
-        unsafe public int GetData(ref short Buf) { if (Rq.Result == 0) { unsafe { fixed (byte* pP = m_Buf) { fixed (short* pB = &Buf) { MemCpy(pP, pB); } } } } return Rq.Result; }
-        unsafe public int GetData(short[] Buf) { if (Rq.Result == 0) { unsafe { fixed (byte* pP = m_Buf) { fixed (short* pB = Buf) { MemCpy(pP, pB); } } } } return Rq.Result; }
-        unsafe public int GetData(ref ushort Buf) { if (Rq.Result == 0) { unsafe { fixed (byte* pP = m_Buf) { fixed (ushort* pB = &Buf) { MemCpy(pP, pB); } } } } return Rq.Result; }
-        unsafe public int GetData(ushort[] Buf) { if (Rq.Result == 0) { unsafe { fixed (byte* pP = m_Buf) { fixed (ushort* pB = Buf) { MemCpy(pP, pB); } } } } return Rq.Result; }
-        unsafe public int GetData(ref int Buf) { if (Rq.Result == 0) { unsafe { fixed (byte* pP = m_Buf) { fixed (int* pB = &Buf) { MemCpy(pP, pB); } } } } return Rq.Result; }
-        unsafe public int GetData(int[] Buf) { if (Rq.Result == 0) { unsafe { fixed (byte* pP = m_Buf) { fixed (int* pB = Buf) { MemCpy(pP, pB); } } } } return Rq.Result; }
-        unsafe public int GetData(ref uint Buf) { if (Rq.Result == 0) { unsafe { fixed (byte* pP = m_Buf) { fixed (uint* pB = &Buf) { MemCpy(pP, pB); } } } } return Rq.Result; }
-        unsafe public int GetData(uint[] Buf) { if (Rq.Result == 0) { unsafe { fixed (byte* pP = m_Buf) { fixed (uint* pB = Buf) { MemCpy(pP, pB); } } } } return Rq.Result; }
-        unsafe public int GetData(ref float Buf) { if (Rq.Result == 0) { unsafe { fixed (byte* pP = m_Buf) { fixed (float* pB = &Buf) { MemCpy(pP, pB); } } } } return Rq.Result; }
-        unsafe public int GetData(float[] Buf) { if (Rq.Result == 0) { unsafe { fixed (byte* pP = m_Buf) { fixed (float* pB = Buf) { MemCpy(pP, pB); } } } } return Rq.Result; }
-        unsafe public int GetData(ref double Buf) { if (Rq.Result == 0) { unsafe { fixed (byte* pP = m_Buf) { fixed (double* pB = &Buf) { MemCpy(pP, pB); } } } } return Rq.Result; }
-        unsafe public int GetData(double[] Buf) { if (Rq.Result == 0) { unsafe { fixed (byte* pP = m_Buf) { fixed (double* pB = Buf) { MemCpy(pP, pB); } } } } return Rq.Result; }
+        unsafe public int GetData(ref byte Buf) { if (Rq.Result == 0) { fixed (byte* pP = m_Buf) { fixed (byte* pB = &Buf) { MemCpy(pP, pB); } } } return Rq.Result; }
+        unsafe public int GetData(byte[] Buf) { if (Rq.Result == 0) { fixed (byte* pP = m_Buf) { fixed (byte* pB = Buf) { MemCpy(pP, pB); } } } return Rq.Result; }
+        unsafe public int GetData(ref sbyte Buf) { if (Rq.Result == 0) { fixed (byte* pP = m_Buf) { fixed (sbyte* pB = &Buf) { MemCpy(pP, pB); } } } return Rq.Result; }
+        unsafe public int GetData(sbyte[] Buf) { if (Rq.Result == 0) { fixed (byte* pP = m_Buf) { fixed (sbyte* pB = Buf) { MemCpy(pP, pB); } } } return Rq.Result; }
+        unsafe public int GetData(ref char Buf) { if (Rq.Result == 0) { fixed (byte* pP = m_Buf) { fixed (char* pB = &Buf) { MemCpy(pP, pB); } } } return Rq.Result; }
+        unsafe public int GetData(char[] Buf) { if (Rq.Result == 0) { fixed (byte* pP = m_Buf) { fixed (char* pB = Buf) { MemCpy(pP, pB); } } } return Rq.Result; }
+        unsafe public int GetData(ref short Buf) { if (Rq.Result == 0) { fixed (byte* pP = m_Buf) { fixed (short* pB = &Buf) { MemCpy(pP, pB); } } } return Rq.Result; }
+        unsafe public int GetData(short[] Buf) { if (Rq.Result == 0) { fixed (byte* pP = m_Buf) { fixed (short* pB = Buf) { MemCpy(pP, pB); } } } return Rq.Result; }
+        unsafe public int GetData(ref ushort Buf) { if (Rq.Result == 0) { fixed (byte* pP = m_Buf) { fixed (ushort* pB = &Buf) { MemCpy(pP, pB); } } } return Rq.Result; }
+        unsafe public int GetData(ushort[] Buf) { if (Rq.Result == 0) { fixed (byte* pP = m_Buf) { fixed (ushort* pB = Buf) { MemCpy(pP, pB); } } } return Rq.Result; }
+        unsafe public int GetData(ref int Buf) { if (Rq.Result == 0) { fixed (byte* pP = m_Buf) { fixed (int* pB = &Buf) { MemCpy(pP, pB); } } } return Rq.Result; }
+        unsafe public int GetData(int[] Buf) { if (Rq.Result == 0) { fixed (byte* pP = m_Buf) { fixed (int* pB = Buf) { MemCpy(pP, pB); } } } return Rq.Result; }
+        unsafe public int GetData(ref uint Buf) { if (Rq.Result == 0) { fixed (byte* pP = m_Buf) { fixed (uint* pB = &Buf) { MemCpy(pP, pB); } } } return Rq.Result; }
+        unsafe public int GetData(uint[] Buf) { if (Rq.Result == 0) { fixed (byte* pP = m_Buf) { fixed (uint* pB = Buf) { MemCpy(pP, pB); } } } return Rq.Result; }
+        unsafe public int GetData(ref float Buf) { if (Rq.Result == 0) { fixed (byte* pP = m_Buf) { fixed (float* pB = &Buf) { MemCpy(pP, pB); } } } return Rq.Result; }
+        unsafe public int GetData(float[] Buf) { if (Rq.Result == 0) { fixed (byte* pP = m_Buf) { fixed (float* pB = Buf) { MemCpy(pP, pB); } } } return Rq.Result; }
+        unsafe public int GetData(ref double Buf) { if (Rq.Result == 0) { fixed (byte* pP = m_Buf) { fixed (double* pB = &Buf) { MemCpy(pP, pB); } } } return Rq.Result; }
+        unsafe public int GetData(double[] Buf) { if (Rq.Result == 0) { fixed (byte* pP = m_Buf) { fixed (double* pB = Buf) { MemCpy(pP, pB); } } } return Rq.Result; }
         /// <summary>
         /// Builds the string from m_Buf up to the first zero byte, so the buffer must contain a
         /// terminating zero within its bytes. Buf is left unchanged when Result is not 0.
         /// </summary>
-        unsafe public int GetData(ref string Buf) { if (Rq.Result == 0) { unsafe { fixed (byte* pP = m_Buf) { Buf = new string((sbyte*)pP); } } } return Rq.Result; }
+        unsafe public int GetData(ref string Buf) { if (Rq.Result == 0) { fixed (byte* pP = m_Buf) { Buf = new string((sbyte*)pP); } } return Rq.Result; }
 
 
         /// <summary>
@@ -495,9 +492,9 @@ namespace IPS7Lnk
         /// Raw destination address. Replacing it does not change m_BufLen, so the new target must
         /// still hold m_BufLen bytes.
         /// </summary>
-        unsafe public void* Data { get { unsafe{ return Rq.Data; } } set { unsafe { Rq.Data = value; } } }
+        unsafe public void* Data { get { return Rq.Data; } set { Rq.Data = value; } }
         public int UserData0 { get { return Rq.UserData_0; } set { Rq.UserData_0 = value; } }
         public int UserData1 { get { return Rq.UserData_1; } set { Rq.UserData_1 = value; } }
-        unsafe public void* pUserData { get { unsafe { return Rq.pUserData; } } set { unsafe { Rq.pUserData = value; } } }
+        unsafe public void* pUserData { get { return Rq.pUserData; } set { Rq.pUserData = value; } }
     }
 }
