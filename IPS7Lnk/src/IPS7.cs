@@ -355,9 +355,7 @@ namespace IPS7Lnk
 		public unsafe Int32 Rd(Char DataArea, UInt32 DBNo, UInt32 Start, UInt32 Cnt, Byte[] Buf)
 		{
 			Int32 ret;
-			Int32 buf_len;
-			buf_len = Buf.GetLength(0);
-			if(buf_len < (int)Cnt) return Result.E_PC_BUFSIZE;
+			if(Buf.GetLength(0) < (int)Cnt) return Result.E_PC_BUFSIZE;
 			fixed(Byte* pBUf = Buf)
 			{
 				ret = IPS7RdB(m_Ref, DataArea,  DBNo,  Start, Cnt, pBUf);
@@ -372,9 +370,7 @@ namespace IPS7Lnk
 		public unsafe Int32 Rd(Char DataArea, UInt32 DBNo, UInt32 Start, UInt32 Cnt, char[] Buf)
 		{
 			Int32 ret;
-			Int32 buf_len;
-			buf_len = Buf.GetLength(0);
-			if(buf_len < (int)Cnt) return Result.E_PC_BUFSIZE;
+			if(Buf.GetLength(0) < (int)Cnt) return Result.E_PC_BUFSIZE;
 			Byte[] bBuf = new Byte[Cnt];
 			fixed(Byte* pBUf = bBuf)
 			{
@@ -400,9 +396,7 @@ namespace IPS7Lnk
 		public unsafe Int32 Rd(Char DataArea, UInt32 DBNo, UInt32 Start, UInt32 Cnt, UInt16[] Buf)
 		{
             Int32 ret;
-            Int32 buf_len;
-            buf_len = Buf.GetLength(0);
-            if(buf_len < (int)Cnt) return Result.E_PC_BUFSIZE;
+            if(Buf.GetLength(0) < (int)Cnt) return Result.E_PC_BUFSIZE;
 			fixed(UInt16* pBUf = Buf)
 			{
 				ret = IPS7RdPlcW(m_Ref, DataArea,  DBNo,  Start, Cnt, pBUf);
@@ -425,9 +419,7 @@ namespace IPS7Lnk
 		public unsafe Int32 Rd(Char DataArea, UInt32 DBNo, UInt32 Start, UInt32 Cnt, Int16[] Buf)
 		{
             Int32 ret;
-            Int32 buf_len;
-            buf_len = Buf.GetLength(0);
-            if(buf_len < (int)Cnt) return Result.E_PC_BUFSIZE;
+            if(Buf.GetLength(0) < (int)Cnt) return Result.E_PC_BUFSIZE;
 			fixed(Int16* pBUf = Buf)
 			{
 				ret = IPS7RdPlcW(m_Ref, DataArea,  DBNo,  Start, Cnt, pBUf);
@@ -451,9 +443,7 @@ namespace IPS7Lnk
 		public unsafe Int32 Rd(Char DataArea, UInt32 DBNo, UInt32 Start, UInt32 Cnt, UInt32[] Buf)
 		{
             Int32 ret;
-            Int32 buf_len;
-            buf_len = Buf.GetLength(0);
-            if(buf_len < (int)Cnt) return Result.E_PC_BUFSIZE;
+            if(Buf.GetLength(0) < (int)Cnt) return Result.E_PC_BUFSIZE;
             fixed (UInt32* pBUf = Buf)
             {
                 ret = IPS7RdDW(m_Ref, DataArea, DBNo, Start, Cnt, pBUf);
@@ -474,9 +464,7 @@ namespace IPS7Lnk
 		public unsafe Int32 Rd(Char DataArea, UInt32 DBNo, UInt32 Start, UInt32 Cnt, Int32[] Buf)
 		{
             Int32 ret;
-            Int32 buf_len;
-            buf_len = Buf.GetLength(0);
-            if(buf_len < (int)Cnt) return Result.E_PC_BUFSIZE;
+            if(Buf.GetLength(0) < (int)Cnt) return Result.E_PC_BUFSIZE;
             fixed (Int32* pBUf = Buf)
             {
                 ret = IPS7RdDW(m_Ref, DataArea,  DBNo,  Start, Cnt, pBUf);
@@ -499,9 +487,7 @@ namespace IPS7Lnk
 		public unsafe Int32 Wr(Char DataArea, UInt32 DBNo, UInt32 Start, UInt32 Cnt, Byte[] Buf)
 		{
 			Int32 ret;
-            Int32 buf_len;
-            buf_len = Buf.GetLength(0);
-            if (buf_len < (int)Cnt) return Result.E_PC_BUFSIZE;
+            if(Buf.GetLength(0) < (int)Cnt) return Result.E_PC_BUFSIZE;
             fixed (Byte* pBUf = Buf)
             {
                 ret = IPS7WrB(m_Ref, DataArea, DBNo, Start, Cnt, pBUf);
@@ -515,9 +501,7 @@ namespace IPS7Lnk
 		public unsafe Int32 Wr(Char DataArea, UInt32 DBNo, UInt32 Start, UInt32 Cnt, Char[] Buf)
 		{
 			Int32 ret;
-            Int32 buf_len;
-            buf_len = Buf.GetLength(0);
-            if (buf_len < (int)Cnt) return Result.E_PC_BUFSIZE;
+            if(Buf.GetLength(0) < (int)Cnt) return Result.E_PC_BUFSIZE;
             Byte[] bBuf = new Byte[Cnt];
             for (int i = 0; i < Cnt; i++) bBuf[i] = (Byte)Buf[i];
             fixed (Byte* pBUf = bBuf)
@@ -538,9 +522,7 @@ namespace IPS7Lnk
 		public unsafe Int32 Wr(Char DataArea, UInt32 DBNo, UInt32 Start, UInt32 Cnt, UInt16[] Buf)
 		{
 			Int32 ret;
-            Int32 buf_len;
-            buf_len = Buf.GetLength(0);
-            if (buf_len < (int)Cnt) return Result.E_PC_BUFSIZE;
+            if(Buf.GetLength(0) < (int)Cnt) return Result.E_PC_BUFSIZE;
             fixed (UInt16* pBUf = Buf)
             {
                 ret = IPS7WrPlcW(m_Ref, DataArea, DBNo, Start, Cnt, pBUf);
@@ -551,9 +533,7 @@ namespace IPS7Lnk
 		public unsafe Int32 Wr(Char DataArea, UInt32 DBNo, UInt32 Start, UInt32 Cnt, Int16[] Buf)
 		{
 			Int32 ret;
-            Int32 buf_len;
-            buf_len = Buf.GetLength(0);
-            if (buf_len < (int)Cnt) return Result.E_PC_BUFSIZE;
+            if(Buf.GetLength(0) < (int)Cnt) return Result.E_PC_BUFSIZE;
             fixed (Int16* pBUf = Buf)
             {
                 ret = IPS7WrPlcW(m_Ref, DataArea, DBNo, Start, Cnt, pBUf);
@@ -574,9 +554,7 @@ namespace IPS7Lnk
 		public unsafe Int32 Wr(Char DataArea, UInt32 DBNo, UInt32 Start, UInt32 Cnt, UInt32[] Buf)
 		{
 			Int32 ret;
-            Int32 buf_len;
-            buf_len = Buf.GetLength(0);
-            if (buf_len < (int)Cnt) return Result.E_PC_BUFSIZE;
+            if(Buf.GetLength(0) < (int)Cnt) return Result.E_PC_BUFSIZE;
             fixed (UInt32* pBUf = Buf)
             {
                 ret = IPS7WrDW(m_Ref, DataArea, DBNo, Start, Cnt, pBUf);
@@ -592,9 +570,7 @@ namespace IPS7Lnk
 		public unsafe Int32 Wr(Char DataArea, UInt32 DBNo, UInt32 Start, UInt32 Cnt, Int32[] Buf)
 		{
 			Int32 ret;
-            Int32 buf_len;
-            buf_len = Buf.GetLength(0);
-            if (buf_len < (int)Cnt) return Result.E_PC_BUFSIZE;
+            if(Buf.GetLength(0) < (int)Cnt) return Result.E_PC_BUFSIZE;
             fixed (Int32* pBUf = Buf)
             {
                 ret = IPS7WrDW(m_Ref, DataArea, DBNo, Start, Cnt, pBUf);
@@ -647,9 +623,7 @@ namespace IPS7Lnk
 		public unsafe Int32 Rd(Char DataArea, UInt32 DBNo, UInt32 Start, UInt32 Cnt, double[] Buf)
 		{
             Int32 ret;
-            Int32 buf_len;
-            buf_len = Buf.GetLength(0);
-            if(buf_len < (int)Cnt) return Result.E_PC_BUFSIZE;
+            if(Buf.GetLength(0) < (int)Cnt) return Result.E_PC_BUFSIZE;
             fixed (double* pBUf = Buf)
             {
                 ret = IPS7RdReal(m_Ref, DataArea, DBNo, Start, Cnt, pBUf);
@@ -665,9 +639,7 @@ namespace IPS7Lnk
 		public unsafe Int32 Wr(Char DataArea, UInt32 DBNo, UInt32 Start, UInt32 Cnt, double[] Buf)
 		{
 			Int32 ret;
-            Int32 buf_len;
-            buf_len = Buf.GetLength(0);
-            if (buf_len < (int)Cnt) return Result.E_PC_BUFSIZE;
+            if(Buf.GetLength(0) < (int)Cnt) return Result.E_PC_BUFSIZE;
             fixed (double* pBUf = Buf)
             {
                 ret = IPS7WrReal(m_Ref, DataArea, DBNo, Start, Cnt, pBUf);
@@ -731,11 +703,10 @@ namespace IPS7Lnk
 		public unsafe Int32 RdMulti(IPS7RdMulti[] pRqList, UInt32 Cnt)
 		{
 			Int32 ret;
-			Int32 ret_multi = 0; Int32 buf_len;
+			Int32 ret_multi = 0;
 			Int32 i;
             IPS7_RQ_MULTI[] Rd_Multi;
-			buf_len = pRqList.GetLength(0);
-			if(buf_len < Cnt) return Result.E_PC_BUFSIZE;
+			if(pRqList.GetLength(0) < Cnt) return Result.E_PC_BUFSIZE;
             Rd_Multi = new IPS7_RQ_MULTI[Cnt];
 			for(i = 0; i < Cnt;i++)
 			{	
@@ -814,11 +785,10 @@ namespace IPS7Lnk
 		public unsafe Int32 RdMultiCalcPacketCnt(IPS7RdMulti[] pRqList, UInt32 Cnt)
 		{
 			Int32 ret;
-			Int32 ret_multi = 0; Int32 buf_len;
+			Int32 ret_multi = 0;
 			Int32 i;
             IPS7_RQ_MULTI[] Rd_Multi;
-			buf_len = pRqList.GetLength(0);
-			if(buf_len < Cnt) return Result.E_PC_BUFSIZE;
+			if(pRqList.GetLength(0) < Cnt) return Result.E_PC_BUFSIZE;
             Rd_Multi = new IPS7_RQ_MULTI[Cnt];
 			for(i = 0; i < Cnt;i++)
 			{	
