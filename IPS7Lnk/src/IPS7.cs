@@ -367,15 +367,12 @@ namespace IPS7Lnk
 		/// Cnt bytes are read into a byte buffer, and each becomes one char (its code 0 to 255).
 		/// Buf changes only on success.
 		/// </summary>
-		public unsafe Int32 Rd(Char DataArea, UInt32 DBNo, UInt32 Start, UInt32 Cnt, char[] Buf)
+		public Int32 Rd(Char DataArea, UInt32 DBNo, UInt32 Start, UInt32 Cnt, char[] Buf)
 		{
 			Int32 ret;
 			if(Buf.GetLength(0) < (int)Cnt) return Result.E_PC_BUFSIZE;
 			Byte[] bBuf = new Byte[Cnt];
-			fixed(Byte* pBUf = bBuf)
-			{
-				ret = IPS7RdB(m_Ref, DataArea,  DBNo,  Start, Cnt, pBUf);
-			}
+			ret = Rd(DataArea, DBNo, Start, Cnt, bBuf);
 			if(ret == 0) for(int i = 0; i < Cnt; i++) Buf[i] = (char)bBuf[i];
 			return ret;
 		}
@@ -498,17 +495,12 @@ namespace IPS7Lnk
 		/// <summary>
 		/// Each char is sent as one byte, its low eight bits.
 		/// </summary>
-		public unsafe Int32 Wr(Char DataArea, UInt32 DBNo, UInt32 Start, UInt32 Cnt, Char[] Buf)
+		public Int32 Wr(Char DataArea, UInt32 DBNo, UInt32 Start, UInt32 Cnt, Char[] Buf)
 		{
-			Int32 ret;
             if(Buf.GetLength(0) < (int)Cnt) return Result.E_PC_BUFSIZE;
             Byte[] bBuf = new Byte[Cnt];
             for (int i = 0; i < Cnt; i++) bBuf[i] = (Byte)Buf[i];
-            fixed (Byte* pBUf = bBuf)
-            {
-                ret = IPS7WrB(m_Ref, DataArea, DBNo, Start, Cnt, pBUf);
-            }
-			return ret;
+            return Wr(DataArea, DBNo, Start, Cnt, bBuf);
 		}
 		
 		/// <summary>
